@@ -31,6 +31,9 @@ namespace UnityEngine
                 if (!b.destroyed && b.enabled && b.gameObject.activeInHierarchy && when(b)) Call(b, message);
         }
 
+        // Stand-in: any object of the scene by name, inactive ones too, as the editor's Hierarchy shows it.
+        public static GameObject Find(string name) => objects.FirstOrDefault(go => go.name == name && !go.transform.root.gameObject.isPrefab);
+
         public static void RunFrames(int count)
         {
             for (int i = 0; i < count; i++) RunFrame();

@@ -93,6 +93,7 @@ namespace UnityEngine
 
         internal Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         public bool TryGetComponent<T>(out T component)
         {

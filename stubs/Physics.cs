@@ -74,7 +74,7 @@ namespace UnityEngine
             if (useGravity) linearVelocity.y += Physics.gravity * dt;
             if ((constraints & RigidbodyConstraints.FreezePositionY) != 0) linearVelocity.y = 0f;
             Vector3 motion = linearVelocity * dt;
-            var body = GetComponents<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger);
+            var body = gameObject.GetComponents<Collider>().FirstOrDefault(c => c.enabled && !c.isTrigger);
             if (body == null)
             {
                 transform.position += motion;
@@ -87,8 +87,6 @@ namespace UnityEngine
             for (int axis = 0; axis < 3; axis++)
                 if (hits.Any(h => h.normal[axis] != 0f)) linearVelocity[axis] = 0f;
         }
-
-        T[] GetComponents<T>() => gameObject.components.OfType<T>().ToArray();
     }
 
     public struct RaycastHit
