@@ -189,7 +189,7 @@ public static class Level
         Box(go, size, center: new Vector3(0, size.y / 2));
         go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeRotation;
         go.AddComponent<Animator>();
-        Add<Health>(go, ("maxHealth", health));
+        Add<Health>(go, ("maxHealth", health), ("destroyOnDeath", false));
         return go;
     }
 }

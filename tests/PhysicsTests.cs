@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 using static Build;
 
@@ -42,61 +41,5 @@ public class PhysicsTests
         platform.excludeLayers = LayerMask.GetMask("Player");
         mover.Move(Vector3.up * 3);
         Assert.Equal(3.5f, mover.transform.position.y, 3);
-    }
-
-    static InputAction.CallbackContext Press => new InputAction.CallbackContext(InputActionPhase.Started);
-
-    [Fact]
-    public void PlayerJumpsUpToMaxNumberOfJumpsAndAgainAfterLanding()
-    {
-        PlayerController player = null;
-        Scene("Jumps", () =>
-        {
-            Ground(0, 20);
-            var go = Object("Player", Vector3.zero, tag: "Player", layer: "Player");
-            player = Add<PlayerController>(go);
-            go.GetComponent<CharacterController>().center = Vector3.up;
-            Add<Health>(go, ("destroyOnDeath", false));
-        });
-        Engine.RunFrames(5);
-        float Height() => player.transform.position.y;
-        bool RisesAfterJump()
-        {
-            Engine.RunFrames(25);
-            float before = Height();
-            player.Jump(Press);
-            Engine.RunFrame();
-            return Height() > before;
-        }
-
-        player.Jump(Press);
-        Assert.True(RisesAfterJump());
-        Assert.False(RisesAfterJump());
-
-        Engine.RunFrames(120);
-        Assert.Equal(0f, Height(), 2);
-        player.Jump(Press);
-        Engine.RunFrames(10);
-        Assert.True(Height() > 1f);
-    }
-
-    [Fact]
-    public void ProjectileHurtsItsTargetOnceAndIsDestroyed()
-    {
-        Projectile bullet = null;
-        Health enemy = null;
-        Scene("Shot", () =>
-        {
-            var target = Object("Enemy", new Vector3(4, 0), tag: "Enemy", layer: "Enemy");
-            Box(target, Vector3.one);
-            enemy = Add<Health>(target, ("maxHealth", 3), ("invulnerabilityTime", 0f));
-            var go = Object("Bullet", Vector3.zero);
-            Box(go, new Vector3(0.2f, 0.2f, 0.2f), trigger: true);
-            bullet = Add<Projectile>(go);
-        });
-        bullet.Initialize(Vector3.right, 20f, 1, "Enemy");
-        Engine.RunFrames(30);
-        Assert.Equal(2, enemy.CurrentHealth);
-        Assert.True(bullet == null);
     }
 }

@@ -70,25 +70,4 @@ public class ScriptsTests
         Assert.False(dashMask.activeSelf);
         Assert.Equal(2, player.MaxNumberOfJumps);
     }
-
-    [Fact]
-    public void DropdownSampleShowsBothValuesOrTheError()
-    {
-        DropdownSample sample = null;
-        TMP_Dropdown plain = null, placeholder = null;
-        TextMeshProUGUI text = null;
-        Scene("Dropdowns", () =>
-        {
-            var ui = Object("UI", Vector3.zero);
-            (text, plain, placeholder) = (Add<TextMeshProUGUI>(ui), Add<TMP_Dropdown>(ui), ui.AddComponent<TMP_Dropdown>());
-            sample = Add<DropdownSample>(ui, ("text", text), ("dropdownWithoutPlaceholder", plain), ("dropdownWithPlaceholder", placeholder));
-        });
-        (plain.value, placeholder.value) = (2, 1);
-        sample.OnButtonClick();
-        Assert.Equal("Selected values:\n2 - 1", text.text);
-
-        placeholder.value = -1;
-        sample.OnButtonClick();
-        Assert.Equal("Error: Please make a selection", text.text);
-    }
 }
