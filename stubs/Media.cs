@@ -46,7 +46,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => values[name] = value;
         public void SetBool(string name, bool value) => values[name] = value;
         public void SetInteger(string name, int value) => values[name] = value;
-        public bool GetBool(string name) => values.TryGetValue(name, out var v) && v is true;
 
         public void SetTrigger(string name)
         {
@@ -112,14 +111,14 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         // Stand-in: half the width and height of what the camera sees around its position.
-        public Vector2 viewHalfSize = new Vector2(14f, 8f);
+        internal Vector2 viewHalfSize = new Vector2(14f, 8f);
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public Material material;
-        public bool isVisible { get; private set; }
+        internal bool isVisible;
 
         // OnBecameVisible and OnBecameInvisible when a renderer enters or leaves the camera's view.
         internal static void UpdateVisibility()
@@ -160,7 +159,7 @@ namespace UnityEngine
         }
     }
 
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
+    public enum CursorLockMode { None = 0, Locked = 1 }
 
     public static class Cursor
     {
@@ -212,7 +211,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    public enum InputActionPhase { Started = 2, Performed = 3, Canceled = 4 }
 
     public class InputAction
     {

@@ -54,11 +54,10 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
+        None = 0, FreezePositionY = 4, FreezeRotation = 112
     }
 
-    public enum ForceMode { Force = 0, Impulse = 1 }
+    public enum ForceMode { Impulse = 1 }
 
     public class Rigidbody : Component
     {
@@ -93,12 +92,12 @@ namespace UnityEngine
     {
         public Vector3 point { get; internal set; }
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
+        internal float distance { get; set; }
     }
 
     public static class Physics
     {
-        public const float gravity = -9.81f;
+        internal const float gravity = -9.81f;
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static List<Collider> Colliders() =>
