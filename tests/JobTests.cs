@@ -196,10 +196,13 @@ public class JobTests
         Start();
         var enemy = Find("EnemyMelee").transform;
         float x = enemy.position.x;
-        Play("wait 180");
+        Play("wait 240");
         Assert.NotEqual(x, enemy.position.x);
-        PlaceAt(64f, 1f);
-        Play("wait 300");
+        PlaceAt(66f, 1f);
+        enemy.position = new Vector3(71, 1);
+        Play("wait 30");
+        Assert.True(enemy.position.x < 70f);
+        Play("wait 120");
         Assert.True(PlayerHealth.CurrentHealth < 3);
         Part<Health>("EnemyMelee").TakeDamage(2, Vector3.zero);
         Play("wait 1");
