@@ -97,7 +97,7 @@ public static class Level
             ("jumpSfx", Sound("jump")), ("doubleJumpSfx", Sound("double jump")), ("dashSfx", Sound("dash")),
             ("swordAttackSfx", Sound("sword swing")), ("gunShootSfx", Sound("gun shot")), ("switchWeaponSfx", Sound("weapon switch")),
             ("blockImpactSfx", Sound("block impact")), ("footstepSfx", Sound("footstep")));
-        var health = Add<Health>(player, ("destroyOnDeath", false), ("takeDamageSfx", Sound("hurt")), ("healSfx", Sound("heal")));
+        var health = Add<Health>(player, ("destroyOnDeath", false), ("takeDamageSfx", Sound("hurt")), ("dieSfx", Sound("death")), ("healSfx", Sound("heal")));
         health.OnDeath.AddListener(Player.Die);
         player.transform.rotation = Quaternion.Euler(0, 90, 0);
 

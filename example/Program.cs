@@ -106,7 +106,7 @@ public static class Host
     public static string Status()
     {
         string scene = SceneManager.GetActiveScene().name;
-        if (Level.Player == null || scene == "EndGame") return $"[{scene}]";
+        if (Level.Player == null || scene == "EndGame") return $"[{scene}] {UnityEngine.Object.FindFirstObjectByType<TMPro.TextMeshProUGUI>()?.text}";
         var player = Level.Player.transform;
         int coins = Enumerable.Range(0, Level.HudCoins.childCount).Count(i => Level.HudCoins.GetChild(i).gameObject.activeSelf);
         return $"[{scene}] player {player.position} {(Level.Player.GetComponent<CharacterController>().isGrounded ? "grounded" : "in the air")}"
