@@ -49,7 +49,15 @@ public static class Host
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         int n = words.Length > 1 && int.TryParse(words[1], out int parsed) ? parsed : -1;
         var player = Level.Player;
-        switch (words.FirstOrDefault())
+        string command = words.FirstOrDefault();
+        // What the scene does not hold cannot be played: no player in the end scene, no dropdowns in
+        // the second level.
+        if ((player == null && command != "wait" && command != "inspect") || (Level.Dropdowns == null && (command == "dropdown" || command == "click")))
+        {
+            Console.WriteLine("  not in this scene");
+            return true;
+        }
+        switch (command)
         {
             case "right" when n >= 0: Hold(player.Move, n, new Vector2(1, 0)); break;
             case "left" when n >= 0: Hold(player.Move, n, new Vector2(-1, 0)); break;
