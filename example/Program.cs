@@ -105,7 +105,8 @@ public static class Host
         {
             Behaviour b => $"{c.GetType().Name} {(b.enabled ? "on" : "off")}",
             Collider col => $"{c.GetType().Name} {(col.enabled ? "on" : "off")}",
-            Renderer r => $"{c.GetType().Name} {r.material?.name}",
+            Renderer r => $"{c.GetType().Name} {(r.enabled ? "on" : "off")} {r.material?.name}".TrimEnd(),
+            Rigidbody rb => rb.isKinematic ? "Rigidbody kinematic" : "Rigidbody",
             _ => c.GetType().Name
         });
         return $"  {go.name} at {go.transform.position} {(go.activeInHierarchy ? "active" : "inactive")}: {string.Join(", ", parts)}";
