@@ -10,8 +10,6 @@ public class PhysicsTests
         void OnControllerColliderHit(ControllerColliderHit hit) => last = hit;
     }
 
-    static GameObject Ground(float x, float width) => Box(Object("Ground", new Vector3(x, -0.5f), layer: "Ground"), new Vector3(width, 1, 2)).gameObject;
-
     [Fact]
     public void CharacterControllerLandsStopsAtWallsAndPassesExcludedColliders()
     {
@@ -20,7 +18,7 @@ public class PhysicsTests
         Collider platform = null;
         Scene("Moves", () =>
         {
-            Ground(0, 20);
+            Box(Object("Ground", new Vector3(0, -0.5f), layer: "Ground"), new Vector3(20, 1, 2));
             Box(Object("Wall", new Vector3(3, 2), tag: "Wall"), new Vector3(1, 4, 2));
             platform = Box(Object("Platform", new Vector3(-3, 3)), new Vector3(2, 0.2f, 2));
             var go = Object("Mover", new Vector3(0, 2), layer: "Player");
