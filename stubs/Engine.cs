@@ -1,7 +1,6 @@
 // A stand-in for Unity's player loop and scene loading (UnityEngine, UnityEngine.SceneManagement):
 // it runs the scripts' messages frame by frame, as the engine would.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -22,8 +21,10 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Live() => objects.Where(go => go.activeInHierarchy).ToList();
 
-        static List<MonoBehaviour> Scripts() =>
-            Live().SelectMany(go => go.components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
+        // The components of a type on the scene's active objects.
+        internal static List<T> Live<T>() => Live().SelectMany(go => go.components).OfType<T>().ToList();
+
+        static List<MonoBehaviour> Scripts() => Live<MonoBehaviour>().Where(b => b.enabled).ToList();
 
         static void Each(List<MonoBehaviour> scripts, Func<MonoBehaviour, bool> when, string message)
         {
@@ -56,7 +57,7 @@ namespace UnityEngine
             }
             foreach (var co in routines.ToList())
                 if (co.stopped || !co.owner || (co.Ready && !co.Step())) routines.Remove(co);
-            foreach (var anim in Live().SelectMany(go => go.components).OfType<Animator>().ToList()) anim.Step();
+            foreach (var anim in Live<Animator>()) anim.Step();
             Each(Scripts(), b => b.started, "LateUpdate");
             Renderer.UpdateVisibility();
             foreach (var d in doomed.Where(d => d.at <= Time.time).ToList())
@@ -161,11 +162,10 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(pair.Key);
                     if (v is Object o && map.TryGetValue(o, out var inCopy)) v = inCopy;
-                    else if (v is Object[] arr) v = arr.Select(e => e != null && map.TryGetValue(e, out var m) ? m : e).ToArray();
-                    if (v is Array a && f.FieldType.IsArray && a.GetType() != f.FieldType)
+                    else if (v is Object[] arr)
                     {
-                        var typed = Array.CreateInstance(f.FieldType.GetElementType(), a.Length);
-                        Array.Copy(a, typed, a.Length);
+                        var typed = Array.CreateInstance(f.FieldType.GetElementType(), arr.Length);
+                        for (int i = 0; i < arr.Length; i++) typed.SetValue(arr[i] != null && map.TryGetValue(arr[i], out var m) ? m : arr[i], i);
                         v = typed;
                     }
                     f.SetValue(pair.Value, v);

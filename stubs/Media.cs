@@ -126,7 +126,7 @@ namespace UnityEngine
             var cam = Object.FindFirstObjectByType<Camera>();
             if (cam == null) return;
             Vector3 c = cam.transform.position;
-            foreach (var r in Engine.Live().SelectMany(go => go.components).OfType<Renderer>().ToList())
+            foreach (var r in Engine.Live<Renderer>())
             {
                 Vector3 p = r.transform.position;
                 bool seen = r.enabled && Math.Abs(p.x - c.x) <= cam.viewHalfSize.x && Math.Abs(p.y - c.y) <= cam.viewHalfSize.y;

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -26,7 +25,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) => Engine.Destroy(obj, t);
 
         public static T FindFirstObjectByType<T>() where T : Object =>
-            Engine.Live().SelectMany(go => go.components).OfType<T>().FirstOrDefault();
+            Engine.Live<T>().FirstOrDefault();
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {

@@ -101,7 +101,7 @@ namespace UnityEngine
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static List<Collider> Colliders() =>
-            Engine.Live().SelectMany(go => go.components).OfType<Collider>().Where(c => c.enabled).ToList();
+            Engine.Live<Collider>().Where(c => c.enabled).ToList();
 
         static bool Inside(Bounds b, Vector3 p) =>
             p.x > b.min.x && p.x < b.max.x && p.y > b.min.y && p.y < b.max.y && p.z > b.min.z && p.z < b.max.z;
@@ -188,7 +188,7 @@ namespace UnityEngine
         // The physics step: bodies move, then trigger messages go to the scripts of both sides.
         internal static void Step()
         {
-            foreach (var rb in Engine.Live().SelectMany(go => go.components).OfType<Rigidbody>().ToList()) rb.Step(Time.deltaTime);
+            foreach (var rb in Engine.Live<Rigidbody>()) rb.Step(Time.deltaTime);
             var all = Colliders().Select(c => (c, box: c.bounds, body: HasBody(c), root: c.transform.root)).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
