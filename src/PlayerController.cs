@@ -539,6 +539,8 @@ public class PlayerController : MonoBehaviour
             // ground. It also stops fall speed from building up while standing.
             _velocity = -2f;
             _isWallSliding = false; 
+            _wallNormal = Vector3.zero;
+            _direction.x = _input.x;
         }
         else
         {
@@ -584,7 +586,7 @@ public class PlayerController : MonoBehaviour
     {
         _characterController.Move(_direction * speed * _speedMultiplier * Time.deltaTime);
 
-        // Horizontal speed is left unchanged while the player stands on the ground.
+        // On the ground, ApplyGravity sets horizontal speed back to the input.
         if (!_isWallSliding && Mathf.Abs(_direction.x) > 0.01f && !IsGrounded())
         {
              // While airborne, horizontal speed moves toward the input at about 5 per second. This
@@ -649,8 +651,7 @@ public class PlayerController : MonoBehaviour
     
     private void OnControllerColliderHit(ControllerColliderHit hit)
     {
-        // A wall normal is recorded only when touching in the air. It is never cleared on landing,
-        // only by a wall jump.
+        // A wall normal is recorded only when touching in the air. A wall jump or a landing clears it.
         if (!IsGrounded() && hit.gameObject.CompareTag("Wall"))
         {
             _wallNormal = hit.normal;

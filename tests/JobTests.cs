@@ -93,8 +93,18 @@ public class JobTests
         float y = Player.position.y;
         Play("left 10");
         Assert.InRange(y - Player.position.y, 0.1f, 2.3f);
+        // Landed, the wall is left behind: a jump in open air pushes nowhere.
+        Play("wait 40", "right 30", "jump", "wait 20");
+        float x = Player.position.x;
         Play("jump", "wait 5");
+        Assert.Equal(x, Player.position.x, 2);
+        Play("wait 60", "left 40", "jump", "left 20", "left 10", "jump", "wait 5");
         Assert.True(Player.position.x > -5f);
+        // Landed after the push, with the stick released: the player stands still.
+        Play("wait 60");
+        x = Player.position.x;
+        Play("wait 60");
+        Assert.Equal(x, Player.position.x, 2);
     }
 
     internal static Health NextToMeleeEnemy()
