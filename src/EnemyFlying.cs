@@ -109,9 +109,8 @@ public class EnemyFlying : EnemyBase
         // Направляем луч по оси X (вправо или влево)
         Vector3 dir = isFacingRight ? Vector3.right : Vector3.left;
 
-        // Walls are found with visionBlockLayers, not obstacleLayers, so the flyer only turns at
-        // vision blockers.
-        return Physics.Raycast(origin, dir, wallCheckDistance, visionBlockLayers);
+        // Walls and other enemies are found with obstacleLayers, as EnemyBase.IsObstacleAhead does.
+        return Physics.Raycast(origin, dir, wallCheckDistance, obstacleLayers);
     }
     
     private void Flip()

@@ -64,6 +64,15 @@ public class RuleTests
     }
 
     [Fact]
+    public void FlyerTurnsBackBeforeAnotherEnemy()
+    {
+        Start();
+        Find("BossEnemy").transform.position = new Vector3(87, 0);
+        Play("wait 360");
+        Assert.True(Find("EnemyFlying").transform.position.x > 89f);
+    }
+
+    [Fact]
     public void DeathWithoutTransitionManagerStillReloads()
     {
         Start();
