@@ -4,7 +4,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// One test a job of shared/design.md, played on the level that example/ builds, through the
+/// One test a job of the game, played on the level that example/ builds, through the
 /// host's own commands.
 /// </summary>
 public class JobTests
