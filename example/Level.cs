@@ -51,7 +51,7 @@ public static class Level
 
     static GameObject Pickup(string name, float x)
     {
-        var go = Object(name, new Vector3(x, 0));
+        var go = Object(name, new Vector3(x, 0), layer: "Ignore Raycast");
         Box(go, new Vector3(0.8f, 1.2f, 2), trigger: true, center: new Vector3(0, 0.6f));
         return go;
     }
