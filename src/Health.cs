@@ -150,6 +150,8 @@ public class Health : MonoBehaviour, IDamageable
             {
                 Debug.LogError("SceneTransitionManager НЕ НАЙДЕН! Аварийная перезагрузка.");
                 Invoke(nameof(ForceReload), 3f);
+                // A Destroy would cancel the Invoke, so the object stays until the reload.
+                return;
             }
         }
 

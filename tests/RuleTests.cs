@@ -77,11 +77,11 @@ public class RuleTests
     {
         Start();
         Object.Destroy(Find("SceneTransitionManager"));
+        Build.Set(PlayerHealth, "destroyOnDeath", true);
         Play("wait 1");
-        var player = Level.Player;
         PlayerHealth.TakeDamage(3, Vector3.zero);
         Play("wait 190");
-        Assert.True(player == null);
+        Assert.Equal(3, PlayerHealth.CurrentHealth);
         Assert.Equal("Level1", SceneManager.GetActiveScene().name);
     }
 }
