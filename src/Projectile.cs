@@ -81,7 +81,8 @@ public class Projectile : MonoBehaviour
 
     private void Hit()
     {
-        _hasHit = true;
+        // Latched only when the projectile is destroyed; one that passes through keeps hitting.
+        _hasHit = destroyOnImpact;
 
         if (hitEffectPrefab)
         {
